@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DALSATRA.ViewModel;
 using DALSATRA.Model;
-using DALSATRA.Common;
 using DALSATRA.Services;
 
 namespace DALSATRA

@@ -1,4 +1,3 @@
-using GenericMethods;
 using DALSATRA.Model;
 using DALSATRA.ViewModel;
 using Xamarin.Forms;

@@ -8,7 +8,7 @@ namespace DALSATRA.Helpers
     {
         public const string Token = "YOUR_APP_TOKEN";
         public const string TokenSecretKey = "YOUR_TOKEN_SECRET_KEY";
-        public const string APIBaseAddress = "https://api.homeservice.example/";
+        public static string APIBaseAddress => AppSettings.GetValueOrDefault("APIBaseAddress", "https://api.homeservice.example/");
 
         // App settings
         public const string GoCleanUrl = "https://www.homeservice.example/goclean.html";

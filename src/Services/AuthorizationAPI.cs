@@ -26,7 +26,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 { 
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
 
                     #region POST: Tokenize
@@ -79,7 +79,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
 
                     #region POST: Forgot Password

@@ -29,7 +29,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
 
                     #region GET: Serviceable Areas
@@ -67,6 +67,23 @@ namespace DALSATRA.Services
             }
             return lstBuildings;
         }
+        public async static Task<List<ServiceableArea>> GetServiceableAreas()
+        {
+            List<ServiceableArea> lstAreas = new List<ServiceableArea>();
+            using var client = new HttpClient();
+            client.BaseAddress = new Uri(Configuration.APIBaseAddress);
+            client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
+            System.Net.Http.HttpResponseMessage response = await client.GetAsync("api/v2/bookings/serviceable").ConfigureAwait(false);
+            if (response.IsSuccessStatusCode)
+            {
+                lstAreas = JsonConvert.DeserializeObject<List<ServiceableArea>>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+            }
+            else if ((int)response.StatusCode == 401)
+            {
+                throw new UnauthorizedAppException();
+            }
+            return lstAreas;
+        }
         /// <summary>
         /// Returns null when the status is neither success, 401 nor 400, or when a 400 body has no
         /// "error" key.
@@ -78,7 +95,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
 
                     #region POST: Get Booking Amount
@@ -127,7 +144,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
 
                     #region GET: Bookable Dates
@@ -174,7 +191,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
 
                     #region GET: Bookable Dates
@@ -221,7 +238,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Configuration.Bearer);
 
                     #region GET: Booking Logs
@@ -268,7 +285,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Configuration.Bearer);
 
                     #region POST: Quote
@@ -318,7 +335,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Configuration.Bearer);
 
                     #region DELETE: Cancel
@@ -365,7 +382,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Configuration.Bearer);
 
                     #region PUT: Re-schedule
@@ -412,7 +429,7 @@ namespace DALSATRA.Services
             {
                 using var client = new HttpClient();
                 {
-                    client.BaseAddress = new Uri("https://api.booking-service.example/");
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Configuration.Bearer);
 
                     #region Add Booking Schedule
@@ -449,6 +466,53 @@ namespace DALSATRA.Services
                 throw;
             }
             return result;
+        }
+        /// <summary>
+        /// Returns the back end's package for a service ("goClean" or "enClean"), or null when
+        /// the status is neither success, 401 nor 400.
+        /// </summary>
+        public async static Task<GoCleanPackage> GetPackage(string service)
+        {
+            GoCleanPackage oGoCleanPackage = null;
+            try
+            {
+                using var client = new HttpClient();
+                {
+                    client.BaseAddress = new Uri(Configuration.APIBaseAddress);
+                    client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
+
+                    #region GET: Package
+                    //invoking API and wait to get the response
+                    System.Net.Http.HttpResponseMessage response = await client.GetAsync(
+                        String.Format("api/v2/packages/{0}", service)).ConfigureAwait(false);
+                    if (response.IsSuccessStatusCode)
+                    {
+                        var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                        oGoCleanPackage = JsonConvert.DeserializeObject<GoCleanPackage>(jsonContent);
+                    }
+                    else
+                    {
+                        if ((int)response.StatusCode == 401)
+                        {
+                            throw new UnauthorizedAppException();
+                        }
+                        else if ((int)response.StatusCode == 400)
+                        {
+                            var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                            foreach (var mod in apiModelState.ModelState)
+                            {
+                                throw new PostActionBadRequestException(mod.Value[0]);
+                            }
+                        }
+                    }
+                    #endregion GET: Package
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+            return oGoCleanPackage;
         }
         #endregion
     }

@@ -25,7 +25,7 @@ namespace DALSATRA.Services
             {
                 using (var httpClient = new HttpClient())
                 {
-                    httpClient.BaseAddress = new Uri("https://api.propertyservice.example/");
+                    httpClient.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     // The token is read from Configuration on every call, so a token refreshed
                     // after a re-login is used by the next request without any other change.
                     httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {Configuration.Bearer}");
@@ -99,7 +99,7 @@ namespace DALSATRA.Services
             {
                 using (var httpClient = new HttpClient())
                 {
-                    httpClient.BaseAddress = new Uri("https://api.propertyservice.example/");
+                    httpClient.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {Configuration.Bearer}");
                     HttpResponseMessage response = await httpClient.GetAsync("api/v2/properties").ConfigureAwait(false);
                     if (response.IsSuccessStatusCode)
@@ -158,7 +158,7 @@ namespace DALSATRA.Services
             {
                 using (var httpClient = new HttpClient())
                 {
-                    httpClient.BaseAddress = new Uri("https://api.propertyservice.example/");
+                    httpClient.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {Configuration.Bearer}");
                     var method = new StringContent(JsonConvert.SerializeObject(oCustomerProperty), Encoding.UTF8, "application/json");
                     // Any 2xx status counts as success. The response body is never read, so an id
@@ -217,7 +217,7 @@ namespace DALSATRA.Services
             {
                 using (var httpClient = new HttpClient())
                 {
-                    httpClient.BaseAddress = new Uri("https://api.propertyservice.example/");
+                    httpClient.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {Configuration.Bearer}");
                     var method = new StringContent(JsonConvert.SerializeObject(oCustomerProperty), Encoding.UTF8, "application/json");
                     // Uses PUT on the same path as the add call. The property to change is
@@ -272,7 +272,7 @@ namespace DALSATRA.Services
             {
                 using (var httpClient = new HttpClient())
                 {
-                    httpClient.BaseAddress = new Uri("https://api.propertyservice.example/");
+                    httpClient.BaseAddress = new Uri(Configuration.APIBaseAddress);
                     httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {Configuration.Bearer}");
                     // This path has no "v2" segment, unlike the list, add and edit calls. This
                     // await has no ConfigureAwait(false), so the code after it resumes on the

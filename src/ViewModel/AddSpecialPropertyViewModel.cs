@@ -18,8 +18,12 @@ namespace DALSATRA.ViewModel
     {
         readonly INavigation Navigation;
 
-        public AddSpecialPropertyViewModel()
+        public AddSpecialPropertyViewModel(INavigation oNavigation, CustomerProperty oCustomerProperty)
         {
+            Navigation = oNavigation;
+            ListPropertyType = AddPropertyViewModel.PropertyTypes;
+            AreaID = oCustomerProperty.AreaID;
+            BuildingName = oCustomerProperty.BuildingName;
             // Can-execute is !IsBusy, and the IsBusy setter calls ChangeCanExecute to refresh any
             // bound button.
             ValidateSpecialCodeCommand = new Command(async () => {

@@ -125,7 +125,7 @@ namespace DALSATRA.ViewModel
             };
 
             TappedLegalCommand = new Command(async () => await CrossShare.Current.OpenBrowser(
-                "https://www.home-service.example/legal.html",
+                Configuration.DALSATRALegalUrl,
                 new BrowserOptions
                 {
                     ChromeToolbarColor = shareColor,
@@ -133,7 +133,7 @@ namespace DALSATRA.ViewModel
                 }));
 
             TappedFAQCommand = new Command(async () => await CrossShare.Current.OpenBrowser(
-                "https://www.home-service.example/faq.html",
+                Configuration.GESFAQUrl,
                 new BrowserOptions
                 {
                     ChromeToolbarColor = shareColor,

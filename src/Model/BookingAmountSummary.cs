@@ -1,0 +1,7 @@
+namespace DALSATRA.Model
+{
+    public class BookingAmountSummary
+    {
+        public decimal Total { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DALSATRA.Model
+{
+    public class RegistrationReference
+    {
+        public string Reference { get; set; }
+    }
+}
