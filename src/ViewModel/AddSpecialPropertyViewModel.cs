@@ -117,10 +117,9 @@ namespace DALSATRA.ViewModel
         }
 
         /// <summary>
-        /// The field starts at 0, so assigning 0 before any other index raises no change and leaves
-        /// PropertyType unchanged.
+        /// The field starts at -1 (nothing picked), so picking the first type is a change too.
         /// </summary>
-        int _propertyTypeIndex;
+        int _propertyTypeIndex = -1;
         public int PropertyTypeIndex
         {
             get { return _propertyTypeIndex; }
@@ -207,7 +206,7 @@ namespace DALSATRA.ViewModel
                     "OK");
                 return;
             }
-            if (_propertyType == String.Empty)
+            if (String.IsNullOrEmpty(_propertyType))
             {
                 await Application.Current.MainPage.DisplayAlert("Property Type Required",
                     "Please indicate property type.",

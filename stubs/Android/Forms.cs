@@ -53,7 +53,7 @@ namespace Xamarin.Forms.Platform.Android
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input)));
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Storage();
         public void OpenUriAction(Uri uri) => Screen.Note("browser opens " + uri);
         public void QuitApplication() => Screen.Quit();
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 40));
@@ -68,6 +68,18 @@ namespace Xamarin.Forms.Platform.Android
         {
             Timer timer = null;
             timer = new Timer(_ => Screen.Post(() => { if (!callback()) timer.Dispose(); }), null, interval, interval);
+        }
+
+        // The app's private storage (Xamarin.Forms keeps its image cache there).
+        class Storage : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(AppContext.BaseDirectory, "storage", path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult<DateTimeOffset>(File.GetLastWriteTime(Full(path)));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         class FrameTicker : Ticker

@@ -60,9 +60,9 @@ namespace Xamarin.Forms.Platform.Android
                 Post(() => Dialogs.Add(prompt));
                 return prompt.Result.Task;
             };
-            MessagingCenter.Subscribe<Page, AlertArguments>(Dialogs, Page.AlertSignalName, (p, a) => Dialogs.Add(a));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Dialogs, Page.ActionSheetSignalName, (p, a) => Dialogs.Add(a));
-            MessagingCenter.Subscribe<Page, PromptArguments>(Dialogs, Page.PromptSignalName, (p, a) => Dialogs.Add(a));
+            MessagingCenter.Subscribe<Page, AlertArguments>(Dialogs, Page.AlertSignalName, (p, a) => Post(() => Dialogs.Add(a)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Dialogs, Page.ActionSheetSignalName, (p, a) => Post(() => Dialogs.Add(a)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(Dialogs, Page.PromptSignalName, (p, a) => Post(() => Dialogs.Add(a)));
             Post(() => Activity.Start(Activity.MainLauncher(app)));
             new Thread(ReadInput) { IsBackground = true }.Start();
             var idle = Stopwatch.StartNew();
@@ -221,8 +221,10 @@ namespace Xamarin.Forms.Platform.Android
             var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (shown && tap != null)
             {
-                var text = Texts(e).FirstOrDefault() ?? (e is Image i ? "image " + (i.Source is FileImageSource f ? f.File : (i.Source as UriImageSource)?.Uri) : _lastText);
+                var texts = Texts(e).ToList();
+                var text = texts.FirstOrDefault() ?? (e is Image i ? "image " + (i.Source is FileImageSource f ? f.File : (i.Source as UriImageSource)?.Uri) : _lastText);
                 Target("> " + text + Off(e), _ => { if (((View)e).IsEnabled) typeof(TapGestureRecognizer).GetMethod("SendTapped", Any).Invoke(tap, new object[] { e }); });
+                foreach (var more in texts.Skip(1)) Console.WriteLine("      " + more);
                 shown = false;
             }
             else if (shown && !(e is ListView)) Show(e);
@@ -282,7 +284,7 @@ namespace Xamarin.Forms.Platform.Android
                         if (Date(s, out var date) && !c.Tap(date)) Notes.Add("that date can't be picked");
                     });
                     foreach (var day in (c.DataSource ?? new CalendarEventCollection()).GroupBy(ev => ev.StartTime.Date).OrderBy(g => g.Key))
-                        Console.WriteLine($"    {day.Key:yyyy-MM-dd ddd}: {string.Join(", ", day.Select(ev => ev.Subject ?? $"{ev.StartTime:t}-{ev.EndTime:t}"))}");
+                        Console.WriteLine($"    {day.Key:yyyy-MM-dd ddd}: {string.Join(", ", day.Select(ev => $"{ev.StartTime:HH:mm}-{ev.EndTime:HH:mm} {ev.Subject}"))}");
                     break;
                 case ActivityIndicator a when a.IsRunning:
                     Console.WriteLine("  (busy...)");
@@ -293,7 +295,7 @@ namespace Xamarin.Forms.Platform.Android
         static bool Index(string text, int count, out int i)
         {
             var ok = int.TryParse(text, out i) && i >= 0 && i < count;
-            if (!ok) Notes.Add($"pick 0..{count - 1}");
+            if (!ok) Notes.Add(count == 0 ? "nothing to pick" : $"pick 0..{count - 1}");
             return ok;
         }
 
