@@ -263,7 +263,7 @@ namespace Xamarin.Forms.Platform.Android
                     Target($"({b.Text}){Off(e)}", _ => { if (b.IsEnabled) b.SendClicked(); });
                     break;
                 case Picker p:
-                    Target($"{p.Title}: {p.SelectedItem}  ({string.Join(" | ", p.Items.Select((t, i) => $"{i} {t}"))}){Off(e)}",
+                    Target($"{p.Title}: {(p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "")}  ({string.Join(" | ", p.Items.Select((t, i) => $"{i} {t}"))}){Off(e)}",
                         i => { if (p.IsEnabled && Index(i, p.Items.Count, out var k)) p.SelectedIndex = k; });
                     break;
                 case DatePicker d:
