@@ -253,7 +253,7 @@ namespace DALSATRA.Services
                     {
                         if ((int)response.StatusCode == 401)
                         {
-                            throw new UnauthorizedAppException();
+                            throw new UnauthorizedLoginException();
                         }
                         else if ((int)response.StatusCode == 400)
                         {

@@ -214,7 +214,7 @@ namespace Xamarin.Forms.Platform.Android
 
         // Walks the visual tree: every element is hooked (scrolls finish, focus opens pickers); the
         // visible ones are printed, numbered where a finger can use them.
-        static void Walk(Element e, bool shown)
+        static void Walk(Element e, bool shown, bool inTap = false)
         {
             if (e is VisualElement v) shown &= v.IsVisible;
             Hook(e);
@@ -224,10 +224,10 @@ namespace Xamarin.Forms.Platform.Android
                 var texts = Texts(e).ToList();
                 var text = texts.FirstOrDefault() ?? (e is Image i ? "image " + (i.Source is FileImageSource f ? f.File : (i.Source as UriImageSource)?.Uri) : _lastText);
                 Target("> " + text + Off(e), _ => { if (((View)e).IsEnabled) typeof(TapGestureRecognizer).GetMethod("SendTapped", Any).Invoke(tap, new object[] { e }); });
-                foreach (var more in texts.Skip(1)) Console.WriteLine("      " + more);
-                shown = false;
+                if (!inTap) foreach (var more in texts.Skip(1)) Console.WriteLine("      " + more);
+                inTap = true;
             }
-            else if (shown && !(e is ListView)) Show(e);
+            else if (shown && !inTap && !(e is ListView)) Show(e);
             if (e is ListView list)
             {
                 if (list.HeaderElement != null) Walk(list.HeaderElement, shown);
@@ -240,7 +240,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             var children = ((IElementController)e).LogicalChildren.OfType<Element>();
             if (e is Grid) children = children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn);
-            foreach (var child in children.ToList()) Walk(child, shown);
+            foreach (var child in children.ToList()) Walk(child, shown, inTap);
         }
 
         static void Show(Element e)

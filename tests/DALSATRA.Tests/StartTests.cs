@@ -17,5 +17,15 @@ namespace DALSATRA.Tests
             var second = phone.Use(keepSession: true);
             Assert.Contains("== DashboardDetail", Phone.Last(second));
         }
+
+        [Fact]
+        public async Task SavedBearerTheBackEndRefusesEndsTheSession()
+        {
+            await using var phone = await Phone.Start();
+
+            var screen = phone.Use(true, "1");
+            Assert.Contains("Your session has expired.", screen);
+            Assert.Contains("== Login", Phone.Last(screen));
+        }
     }
 }
