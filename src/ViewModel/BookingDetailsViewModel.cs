@@ -27,7 +27,7 @@ namespace DALSATRA.ViewModel
             NavigateToScheduleSelectionCommand = new Command<string>(async (action) => {
                 await NavigateToScheduleSelection(action, null);
             }, (action) => {
-                return !IsBusy;
+                return !IsBusy && CanAddSchedule;
             });
         }
 

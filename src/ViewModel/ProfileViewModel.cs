@@ -85,14 +85,7 @@ namespace DALSATRA.ViewModel
             "Filipino", "Singaporean", "Chinese", "Japanese", "American", "Other"
         };
 
-        public List<DialingCode> ListDialingCode { get; } = new List<DialingCode>
-        {
-            new DialingCode { Country = "Philippines", Code = "+63" },
-            new DialingCode { Country = "Singapore", Code = "+65" },
-            new DialingCode { Country = "Hong Kong", Code = "+852" },
-            new DialingCode { Country = "Japan", Code = "+81" },
-            new DialingCode { Country = "United States", Code = "+1" }
-        };
+        public List<DialingCode> ListDialingCode => SignUpViewModel.DialingCodes;
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -38,7 +38,7 @@ namespace DALSATRA.ViewModel
 
         public Command SignUpCommand { get; }
 
-        public List<DialingCode> ListDialingCode { get; } = new List<DialingCode>
+        public static readonly List<DialingCode> DialingCodes = new List<DialingCode>
         {
             new DialingCode { Country = "Philippines", Code = "+63" },
             new DialingCode { Country = "Singapore", Code = "+65" },
@@ -46,6 +46,8 @@ namespace DALSATRA.ViewModel
             new DialingCode { Country = "Japan", Code = "+81" },
             new DialingCode { Country = "United States", Code = "+1" }
         };
+
+        public List<DialingCode> ListDialingCode => DialingCodes;
 
         public List<RegistrationReference> ListRegistrationReference { get; } = new List<RegistrationReference>
         {
