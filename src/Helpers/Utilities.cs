@@ -82,6 +82,53 @@ namespace DALSATRA.Helpers
 
         #endregion
 
+        #region Server calls
+
+        /// <summary>
+        /// Makes one call to the back end when connected, with the usual alerts for its failures.
+        /// </summary>
+        public static async Task CallServer(Func<Task> call)
+        {
+            try
+            {
+                if (IsConnected())
+                {
+                    await call();
+                }
+                else
+                {
+                    await Notify("Notice", "No Internet Connection!", false);
+                }
+            }
+            catch (TaskCanceledException)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
+                });
+            }
+            catch (UnauthorizedLoginException ex)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
+                    if (ex.IsUnauthorized)
+                    {
+                        DisposeSession();
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
+                });
+            }
+        }
+
+        #endregion
+
         #region Security
 
         public static string Decrypt(string stringToDecrypt)

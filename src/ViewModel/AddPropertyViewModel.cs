@@ -225,42 +225,7 @@ namespace DALSATRA.ViewModel
 
             IsBusy = true;
 
-            try
-            {
-                if (Utilities.IsConnected())
-                {
-                    await call();
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            await Utilities.CallServer(call);
 
             IsBusy = false;
         }

@@ -150,44 +150,12 @@ namespace DALSATRA.ViewModel
             IsBusy = true;
             bool result = false;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    result = await BookingAPI.CancelBooking(_bookingLog.BookingLogID, bookingSchedule);
-                    if (!result)
-                        await Navigation.PushModalAsync(new BookingErrorPage(), true);
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!");
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+                result = await BookingAPI.CancelBooking(_bookingLog.BookingLogID, bookingSchedule);
+                if (!result)
+                    await Navigation.PushModalAsync(new BookingErrorPage(), true);
+            });
 
             IsBusy = false;
 
@@ -202,46 +170,14 @@ namespace DALSATRA.ViewModel
 
             IsBusy = true;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    List<BookingLog> listBookingLogs = await BookingAPI.GetBookingLogs();
-                    BookingLog bookingLog = listBookingLogs?.Find(x => x.BookingLogID == _bookingLog.BookingLogID);
+                List<BookingLog> listBookingLogs = await BookingAPI.GetBookingLogs();
+                BookingLog bookingLog = listBookingLogs?.Find(x => x.BookingLogID == _bookingLog.BookingLogID);
 
-                    if (bookingLog != null)
-                        BookingLog = bookingLog;
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!");
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+                if (bookingLog != null)
+                    BookingLog = bookingLog;
+            });
 
             IsBusy = false;
         }

@@ -135,51 +135,19 @@ namespace DALSATRA.ViewModel
 
             BookingAmount.PromoCode = promoCode;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    BookingAmountSummary bookingAmountSummary = await BookingAPI.GetBookingAmount(BookingAmount);
+                BookingAmountSummary bookingAmountSummary = await BookingAPI.GetBookingAmount(BookingAmount);
 
-                    if (bookingAmountSummary != null)
-                    {
-                        ValidatedPromoCode = promoCode;
-                        BookingAmountSummary = bookingAmountSummary;
-                        HasAddedPromo = true;
+                if (bookingAmountSummary != null)
+                {
+                    ValidatedPromoCode = promoCode;
+                    BookingAmountSummary = bookingAmountSummary;
+                    HasAddedPromo = true;
 
-                        await Navigation.PopAsync(true);
-                    }
+                    await Navigation.PopAsync(true);
                 }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!");
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            });
 
             IsBusy = false;
         }

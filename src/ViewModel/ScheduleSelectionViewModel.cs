@@ -136,84 +136,52 @@ namespace DALSATRA.ViewModel
             IsBusy = true;
             IsReady = false;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
+                List<BookingDate> listBookingDates = Settings.EndDate == null
+                    ? await BookingAPI.GetBookableDates_Async(DateTime.Today, AreaID, PackageCode)
+                    : await BookingAPI.GetBookableDates_Async(DateTime.Today, Settings.EndDate.Value, AreaID);
+
+                if (listBookingDates != null)
                 {
-                    List<BookingDate> listBookingDates = Settings.EndDate == null
-                        ? await BookingAPI.GetBookableDates_Async(DateTime.Today, AreaID, PackageCode)
-                        : await BookingAPI.GetBookableDates_Async(DateTime.Today, Settings.EndDate.Value, AreaID);
+                    CalendarEventCollection calendarEventCollection = new CalendarEventCollection();
+                    Dictionary<DateTime, List<BookingTimeslot>> dictionaryTimeslots = new Dictionary<DateTime, List<BookingTimeslot>>();
+                    DateTime maxDate = DateTime.Today;
 
-                    if (listBookingDates != null)
+                    foreach (BookingDate bookingDate in listBookingDates)
                     {
-                        CalendarEventCollection calendarEventCollection = new CalendarEventCollection();
-                        Dictionary<DateTime, List<BookingTimeslot>> dictionaryTimeslots = new Dictionary<DateTime, List<BookingTimeslot>>();
-                        DateTime maxDate = DateTime.Today;
-
-                        foreach (BookingDate bookingDate in listBookingDates)
+                        dictionaryTimeslots[bookingDate.Date.Date] = bookingDate.Timeslots;
+                        foreach (BookingTimeslot bookingTimeslot in bookingDate.Timeslots)
                         {
-                            dictionaryTimeslots[bookingDate.Date.Date] = bookingDate.Timeslots;
-                            foreach (BookingTimeslot bookingTimeslot in bookingDate.Timeslots)
+                            calendarEventCollection.Add(new CalendarInlineEvent
                             {
-                                calendarEventCollection.Add(new CalendarInlineEvent
-                                {
-                                    StartTime = bookingDate.Date.Date.Add(bookingTimeslot.TimeFrom),
-                                    EndTime = bookingDate.Date.Date.Add(bookingTimeslot.TimeTo),
-                                    Subject = "Available"
-                                });
-                            }
-                            if (bookingDate.Date.Date > maxDate)
-                                maxDate = bookingDate.Date.Date;
+                                StartTime = bookingDate.Date.Date.Add(bookingTimeslot.TimeFrom),
+                                EndTime = bookingDate.Date.Date.Add(bookingTimeslot.TimeTo),
+                                Subject = "Available"
+                            });
                         }
-
-                        // Every day in range without a timeslot is blacked out.
-                        List<DateTime> listBlackoutDates = new List<DateTime>();
-                        for (DateTime date = DateTime.Today; date <= maxDate; date = date.AddDays(1))
-                        {
-                            if (!dictionaryTimeslots.ContainsKey(date) || dictionaryTimeslots[date].Count == 0)
-                                listBlackoutDates.Add(date);
-                        }
-
-                        _listBookingDates = listBookingDates;
-                        DictionaryTimeslots = dictionaryTimeslots;
-                        BookingTimeslot = null;
-                        Timeslots = new List<string>();
-                        CalendarMinDate = DateTime.Today;
-                        CalendarMaxDate = maxDate;
-                        ListBlackoutDates = listBlackoutDates;
-                        CalendarEventCollection = calendarEventCollection;
+                        if (bookingDate.Date.Date > maxDate)
+                            maxDate = bookingDate.Date.Date;
                     }
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!");
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
+
+                    // Every day in range without a timeslot is blacked out.
+                    List<DateTime> listBlackoutDates = new List<DateTime>();
+                    for (DateTime date = DateTime.Today; date <= maxDate; date = date.AddDays(1))
                     {
-                        Utilities.DisposeSession();
+                        if (!dictionaryTimeslots.ContainsKey(date) || dictionaryTimeslots[date].Count == 0)
+                            listBlackoutDates.Add(date);
                     }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+
+                    _listBookingDates = listBookingDates;
+                    DictionaryTimeslots = dictionaryTimeslots;
+                    BookingTimeslot = null;
+                    Timeslots = new List<string>();
+                    CalendarMinDate = DateTime.Today;
+                    CalendarMaxDate = maxDate;
+                    ListBlackoutDates = listBlackoutDates;
+                    CalendarEventCollection = calendarEventCollection;
+                }
+            });
 
             IsReady = true;
             IsBusy = false;
@@ -248,76 +216,44 @@ namespace DALSATRA.ViewModel
                 TimeTo = BookingTimeslot.TimeTo
             };
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
+                bool result;
+                switch (Settings.Action)
                 {
-                    bool result;
-                    switch (Settings.Action)
-                    {
-                        case "Reschedule":
-                            result = await BookingAPI.RescheduleBooking(new ScheduleRebooking
-                            {
-                                BookingLogID = Settings.BookingLogID,
-                                OldBookingDateID = Settings.BookingSchedule.BookingDateID,
-                                OldBookingTimeslotID = Settings.BookingSchedule.BookingTimeslotID,
-                                BookingDateID = bookingSchedule.BookingDateID,
-                                BookingTimeslotID = bookingSchedule.BookingTimeslotID
-                            });
-                            break;
-                        case "Add":
-                            result = await BookingAPI.AddBookingSchedule_Async(new AddBookingSchedule
-                            {
-                                BookingLogID = Settings.BookingLogID,
-                                BookingDateID = bookingSchedule.BookingDateID,
-                                BookingTimeslotID = bookingSchedule.BookingTimeslotID
-                            });
-                            break;
-                        default:
-                            result = await BookingAPI.ValidateBooking_Async(bookingSchedule.BookingDateID, bookingSchedule.BookingTimeslotID);
-                            break;
-                    }
+                    case "Reschedule":
+                        result = await BookingAPI.RescheduleBooking(new ScheduleRebooking
+                        {
+                            BookingLogID = Settings.BookingLogID,
+                            OldBookingDateID = Settings.BookingSchedule.BookingDateID,
+                            OldBookingTimeslotID = Settings.BookingSchedule.BookingTimeslotID,
+                            BookingDateID = bookingSchedule.BookingDateID,
+                            BookingTimeslotID = bookingSchedule.BookingTimeslotID
+                        });
+                        break;
+                    case "Add":
+                        result = await BookingAPI.AddBookingSchedule_Async(new AddBookingSchedule
+                        {
+                            BookingLogID = Settings.BookingLogID,
+                            BookingDateID = bookingSchedule.BookingDateID,
+                            BookingTimeslotID = bookingSchedule.BookingTimeslotID
+                        });
+                        break;
+                    default:
+                        result = await BookingAPI.ValidateBooking_Async(bookingSchedule.BookingDateID, bookingSchedule.BookingTimeslotID);
+                        break;
+                }
 
-                    if (result)
-                    {
-                        BookingSchedule = bookingSchedule;
-                        await Navigation.PopAsync(true);
-                    }
-                    else
-                    {
-                        await Navigation.PushModalAsync(new BookingErrorPage(), true);
-                    }
+                if (result)
+                {
+                    BookingSchedule = bookingSchedule;
+                    await Navigation.PopAsync(true);
                 }
                 else
                 {
-                    await Utilities.Notify("Notice", "No Internet Connection!");
+                    await Navigation.PushModalAsync(new BookingErrorPage(), true);
                 }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            });
 
             IsBusy = false;
         }

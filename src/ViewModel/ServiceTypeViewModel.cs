@@ -99,48 +99,16 @@ namespace DALSATRA.ViewModel
 
             IsBusy = true;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    GoCleanPackage goCleanPackage = await BookingAPI.GetPackage(service);
+                GoCleanPackage goCleanPackage = await BookingAPI.GetPackage(service);
 
-                    if (goCleanPackage != null)
-                    {
-                        GoCleanPackage = goCleanPackage;
-                        await Navigation.PopAsync(true);
-                    }
+                if (goCleanPackage != null)
+                {
+                    GoCleanPackage = goCleanPackage;
+                    await Navigation.PopAsync(true);
                 }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!");
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            });
 
             IsBusy = false;
         }

@@ -96,59 +96,26 @@ namespace DALSATRA.ViewModel
                 Email = _email
             };
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    var registrant = await PropertiesAPI.ValidateSpecialProperty(oSpecialProperty);
+                var registrant = await PropertiesAPI.ValidateSpecialProperty(oSpecialProperty);
 
-                    if (registrant != null)
+                if (registrant != null)
+                {
+                    if (registrant.IsSpecialAddress == "N")
                     {
-                        if (registrant.IsSpecialAddress == "N")
-                        {
-                            await Application.Current.MainPage.DisplayAlert("Info",
-                                "Unfortunately, as of now we do not provide cleaning services in your area. We’ll keep you updated if your area becomes available to us. Thank You.", "OK");
-                            await Navigation.PopAsync(true);
-                            IsBusy = false;
-                            return;
-                        }
-                        await Navigation.PushAsync(new AddSpecialPropertyPage(new CustomerProperty
-                        {
-                            AreaID = registrant.AreaID,
-                            BuildingName = registrant.BuildingName
-                        }), true);
+                        await Application.Current.MainPage.DisplayAlert("Info",
+                            "Unfortunately, as of now we do not provide cleaning services in your area. We’ll keep you updated if your area becomes available to us. Thank You.", "OK");
+                        await Navigation.PopAsync(true);
+                        return;
                     }
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
+                    await Navigation.PushAsync(new AddSpecialPropertyPage(new CustomerProperty
                     {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+                        AreaID = registrant.AreaID,
+                        BuildingName = registrant.BuildingName
+                    }), true);
+                }
+            });
 
             IsBusy = false;
         }
