@@ -58,7 +58,7 @@ namespace DALSATRA
 					await Detail.Navigation.PushAsync(profilePage, true);
 					break;
 				case nameof(DashboardMasterViewModel.NotificationsTrigger):
-					// Marshalled to the main thread since the change may be raised off it.
+					// Marshalled to the main thread.
 					Device.BeginInvokeOnMainThread(async () =>
 					{
 						IsPresented = false;

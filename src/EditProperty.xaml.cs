@@ -16,8 +16,9 @@ namespace DALSATRA
 				InitializeComponent();
 				BindingContext = EditPropertyViewModel = new EditPropertyViewModel(oCustomerProperty, Navigation);
 			}
-			catch (Exception exp)
+			catch (Exception)
 			{
+				throw;
 			}
 		}
 

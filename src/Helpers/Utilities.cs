@@ -176,9 +176,9 @@ namespace DALSATRA.Helpers
                     return Convert.ToBase64String(ms.ToArray());
                 }
             }
-            catch (Exception error)
+            catch (Exception)
             {
-                return error.ToString();
+                throw;
             }
         }
 

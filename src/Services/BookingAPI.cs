@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -150,7 +151,7 @@ namespace DALSATRA.Services
                     #region GET: Bookable Dates
                     //invoking API and wait to get the response
                     System.Net.Http.HttpResponseMessage response = await client.GetAsync(
-                        String.Format("api/v2/bookings/bookable?areaID={0}&startDate={1}&endDate={2}", areaID, startDate.ToString("M/d/yyyy"), endDate.ToString("M/d/yyyy"))).ConfigureAwait(false);
+                        String.Format("api/v2/bookings/bookable?areaID={0}&startDate={1}&endDate={2}", areaID, startDate.ToString("M/d/yyyy", CultureInfo.InvariantCulture), endDate.ToString("M/d/yyyy", CultureInfo.InvariantCulture))).ConfigureAwait(false);
                     if (response.IsSuccessStatusCode)
                     {
                         var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
@@ -197,7 +198,7 @@ namespace DALSATRA.Services
                     #region GET: Bookable Dates
                     //invoking API and wait to get the response
                     System.Net.Http.HttpResponseMessage response = await client.GetAsync(
-                        String.Format("api/v2/bookings/bookable?areaID={0}&startDate={1}&packageCode={2}&showAll=True", areaID, startDate.ToString("M/d/yyyy"), packageCode)).ConfigureAwait(false);
+                        String.Format("api/v2/bookings/bookable?areaID={0}&startDate={1}&packageCode={2}&showAll=True", areaID, startDate.ToString("M/d/yyyy", CultureInfo.InvariantCulture), packageCode)).ConfigureAwait(false);
                     if (response.IsSuccessStatusCode)
                     {
                         var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);

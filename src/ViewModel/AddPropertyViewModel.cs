@@ -154,8 +154,8 @@ namespace DALSATRA.ViewModel
         };
 
         /// <summary>
-        /// The first empty field shows its alert and stops the send; a size of zero counts as
-        /// empty.
+        /// The first empty field shows its alert and stops the send; a size of zero, or one that
+        /// is not a number, counts as empty.
         /// </summary>
         protected async Task<bool> IsValid()
         {
@@ -167,7 +167,7 @@ namespace DALSATRA.ViewModel
                     return false;
                 }
             }
-            if (String.IsNullOrEmpty(_sqmSize) || Convert.ToDecimal(_sqmSize) == 0)
+            if (String.IsNullOrEmpty(_sqmSize) || !Decimal.TryParse(_sqmSize, out decimal sqmSize) || sqmSize == 0)
             {
                 await Application.Current.MainPage.DisplayAlert("Property Size Required",
                     "Please enter the actual/estimate size in sqm of your property.",

@@ -144,62 +144,63 @@ namespace DALSATRA.ViewModel
         }
 
         /// <summary>
-        /// Each field is checked in screen order against String.Empty, and the first empty one
-        /// shows its alert and stops the send.
+        /// Each field is checked in screen order, and the first empty one (never typed in, or
+        /// cleared) shows its alert and stops the send.
         /// </summary>
         async Task ValidateSpecialCode()
         {
-            if (_buildingName == String.Empty)
+            if (String.IsNullOrEmpty(_buildingName))
             {
                 await Application.Current.MainPage.DisplayAlert("Building Address Required",
                     "Please enter the building or village where your property is located.",
                     "OK");
                 return;
             }
-            if (_unit == String.Empty)
+            if (String.IsNullOrEmpty(_unit))
             {
                 await Application.Current.MainPage.DisplayAlert("Unit / House Number Required",
                     "Please enter the property unit number.",
                     "OK");
                 return;
             }
-            if (_streetAddress == String.Empty)
+            if (String.IsNullOrEmpty(_streetAddress))
             {
                 await Application.Current.MainPage.DisplayAlert("Street Required",
                     "Please enter the street address.",
                     "OK");
                 return;
             }
-            if (_barangay == String.Empty)
+            if (String.IsNullOrEmpty(_barangay))
             {
                 await Application.Current.MainPage.DisplayAlert("Barangay Required",
                     "Please enter the barangay where your property is located.",
                     "OK");
                 return;
             }
-            if (_city == String.Empty)
+            if (String.IsNullOrEmpty(_city))
             {
                 await Application.Current.MainPage.DisplayAlert("City Required",
                     "Please enter the city where your property is located.",
                     "OK");
                 return;
             }
-            if (_zipCode == String.Empty)
+            if (String.IsNullOrEmpty(_zipCode))
             {
                 await Application.Current.MainPage.DisplayAlert("Zip Code Required",
                     "Please enter the zip code of where your property is located.",
                     "OK");
                 return;
             }
-            if (_sqmSize == String.Empty)
+            if (String.IsNullOrEmpty(_sqmSize))
             {
                 await Application.Current.MainPage.DisplayAlert("Property Size Required",
                     "Please enter the actual/estimate size in sqm of your property.",
                     "OK");
                 return;
             }
-            // A numeric zero such as "0" or "0.00" gets the same alert as an empty size.
-            if (Convert.ToDecimal(_sqmSize) == 0)
+            // A size that is not a number, or a numeric zero such as "0" or "0.00", gets the same
+            // alert as an empty size.
+            if (!Decimal.TryParse(_sqmSize, out decimal sqmSize) || sqmSize == 0)
             {
                 await Application.Current.MainPage.DisplayAlert("Property Size Required",
                     "Please enter the actual/estimate size in sqm of your property.",

@@ -147,14 +147,14 @@ namespace DALSATRA.ViewModel
                     new DashboardMenuItem { Id = 2, MenuItemIcon = "notifblack.png", MenuItemTitle = "My Notifications", TargetType = typeof(NotificationsPage) }
             });
 
-            // Starts loading on a worker thread without waiting. Property changes are raised off
-            // the UI thread, while alerts are marshalled with BeginInvokeOnMainThread.
-            Task.Run(async () => await Initialize());
+            // Starts loading on the main thread without waiting, so the bound properties change
+            // there.
+            Device.BeginInvokeOnMainThread(() => _ = Initialize());
 
             // Reloads the header after an "UpdateProfile" message. A reload that arrives while one
             // is running is dropped by the IsBusy check.
             MessagingCenter.Subscribe<string>(this, "UpdateProfile", (sender) => {
-                Task.Run(async () => await Initialize());
+                Device.BeginInvokeOnMainThread(() => _ = Initialize());
             });
         }
 

@@ -35,6 +35,18 @@ namespace DALSATRA.Tests
             Assert.Equal("GC4", (string)summary["PackageCode"]);
             Assert.Equal("CLEAN10", (string)summary["PromoCode"]);
             Assert.Equal(2, summary["BookingDateTimeslot"].Count());
+            Assert.Throws<ArgumentNullException>(() => Utilities.Encrypt(null));
+        }
+
+        [Fact]
+        public async Task BookableDatesLoadOnAPhoneInAnotherLanguage()
+        {
+            await using var phone = await Phone.Start();
+            phone.Language = "de_DE.UTF-8";
+
+            var day = Days[1].ToString("yyyy-MM-dd");
+            Assert.Contains(day, Phone.Last(phone.Use(Cmds(SignIn, PropertyAndGoClean, "3", "2"))));
+            Assert.Contains(day, Phone.Last(phone.Use(Cmds(SignIn, SeededBooking, "2"))));
         }
 
         [Fact]

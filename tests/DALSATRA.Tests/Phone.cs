@@ -21,6 +21,9 @@ namespace DALSATRA.Tests
 
         public string ApiUrl { get; }
 
+        /// <summary>The phone's language (LANG) for the app, when set.</summary>
+        public string Language { get; set; }
+
         Phone(WebApplication backEnd)
         {
             _backEnd = backEnd;
@@ -49,6 +52,8 @@ namespace DALSATRA.Tests
             };
             start.ArgumentList.Add("DALSATRA.Droid.dll");
             start.ArgumentList.Add("APIBaseAddress=" + ApiUrl);
+            if (Language != null)
+                start.Environment["LANG"] = Language;
             if (!keepSession)
                 start.ArgumentList.Add("bearer_token=");
             using var app = Process.Start(start);

@@ -29,6 +29,7 @@ namespace DALSATRA.Tests
 
             Assert.Contains("Property Size Required", Phone.Last(phone.Use(Then(building.Append("7").ToArray()))));
             Assert.Contains("Property Type Required", Phone.Last(phone.Use(Then(building.Concat(new[] { "4 60", "7" }).ToArray()))));
+            Assert.Contains("Property Size Required", Phone.Last(phone.Use(Then(building.Concat(new[] { "4 abc", "6", "0", "7" }).ToArray()))));
         }
 
         [Fact]
@@ -55,6 +56,11 @@ namespace DALSATRA.Tests
                 "2 7", "3 Acacia St", "4 Santolan", "5 Pasig", "6 1600", "7 120", "9", "1", "10", "1"));
             Assert.Contains("== PropertiesSelection", Phone.Last(screen));
             Assert.Contains("Valle Verde", Phone.Last(screen));
+
+            screen = phone.Use(Then("2", "2", "1 2", "1 Valle Verde", "2 maria@example.com", "3",
+                "2 7", "4 Santolan", "5 Pasig", "6 1600", "7 abc", "9", "1", "10", "1", "3 Acacia St", "10"));
+            Assert.Contains("** Street Required", screen);
+            Assert.Contains("** Property Size Required", Phone.Last(screen));
 
             screen = phone.Use(Then("2", "2", "1 2", "1 Nowhere Village", "2 maria@example.com", "3"));
             Assert.Contains("we do not provide cleaning services in your area", screen);
