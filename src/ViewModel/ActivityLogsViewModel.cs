@@ -46,38 +46,10 @@ namespace DALSATRA.ViewModel
         {
             IsBusy = true;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                    ActivityLogList = await CustomerAPI.GetActivityLogs_Async();
-                else
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (UnauthorizedLoginException ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                    if (ex.IsUnauthorized)
-                    {
-                        Utilities.DisposeSession();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+                ActivityLogList = await CustomerAPI.GetActivityLogs_Async();
+            });
 
             IsBusy = false;
         }
