@@ -4,8 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DALSATRA
 {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ForgotPasswordPage : global::Xamarin.Forms.ContentPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ForgotPasswordPage : ContentPage
     {
         public ForgotPasswordViewModel ForgotPasswordViewModel;
         public ForgotPasswordPage()
