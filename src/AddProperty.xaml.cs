@@ -18,29 +18,28 @@ namespace DALSATRA
 
         void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
-             Entry s = sender as Entry;
+             Entry entry = sender as Entry;
 
-            string a = s.Text;
-            string b = e.NewTextValue;
+            string text = entry.Text;
 
             // Any decimal point reverts to the previous text, so only whole numbers get through.
-            if (b.Count(x => x == '.') > 0)
+            if (e.NewTextValue.Count(x => x == '.') > 0)
             {
-                ((Entry)sender).Text = e.OldTextValue;
+                entry.Text = e.OldTextValue;
                 return;
             }
 
             if (e.NewTextValue.Contains("-"))
             {
-                ((Entry)sender).Text = e.OldTextValue;
+                entry.Text = e.OldTextValue;
                 return;
             }
 
             // Cuts entries longer than three characters back to the first three. Writing Text here
             // raises this handler again with the shorter value, which then passes every check.
-            if (a.Length > 3)
+            if (text.Length > 3)
             {
-                s.Text =  e.NewTextValue.Substring(0, 3);
+                entry.Text =  e.NewTextValue.Substring(0, 3);
             }
         }
 

@@ -25,13 +25,13 @@ namespace DALSATRA
 
         private void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var x = sender as Entry;
-            string text = x.Text;
+            var entry = sender as Entry;
+            string text = entry.Text;
 
             // A dot is refused by restoring the previous text, so the size stays a whole number.
             if(e.NewTextValue.Count(c=>c== '.') > 0)
             {
-                ((Entry)sender).Text = e.OldTextValue;
+                entry.Text = e.OldTextValue;
                 return;
             }
 
@@ -39,7 +39,7 @@ namespace DALSATRA
             // numeric keyboard.
             if(e.NewTextValue.Contains("-"))
             {
-                ((Entry)sender).Text = e.OldTextValue;
+                entry.Text = e.OldTextValue;
                 return;
             }
 
@@ -47,7 +47,7 @@ namespace DALSATRA
             // "123".
             if (text.Length > 3)
             {
-                x.Text = e.NewTextValue.Substring(0, 3);
+                entry.Text = e.NewTextValue.Substring(0, 3);
             }
         }
 

@@ -23,16 +23,16 @@ namespace DALSATRA
 			var entry = sender as Entry;
 			var text = entry.Text;
 
-			// Character code 46 is '.', so any decimal point reverts the entry to its previous
-			// text, keeping the size a whole number.
-			if (e.NewTextValue.Count(x => x == 46) > 0)
+			// Any decimal point reverts the entry to its previous text, keeping the size a whole
+			// number.
+			if (e.NewTextValue.Count(x => x == '.') > 0)
 			{
-				((Entry)sender).Text = e.OldTextValue;
+				entry.Text = e.OldTextValue;
 				return;
 			}
 			if (e.NewTextValue.Contains("-"))
 			{
-				((Entry)sender).Text = e.OldTextValue;
+				entry.Text = e.OldTextValue;
 				return;
 			}
 			if (text.Length > 3)
