@@ -37,7 +37,7 @@ namespace DALSATRA.ViewModel
         /// <summary>
         /// The placeholders show until Initialize has loaded the customer.
         /// </summary>
-        private ImageSource _profileImage = (ImageSource)"defaultimage.jpg";
+        private ImageSource _profileImage = "defaultimage.jpg";
         private string _fullname = "-";
 
         public ObservableCollection<DashboardMenuItem> MenuItems { get; set; }
