@@ -77,7 +77,7 @@ namespace DALSATRA
             }
         }
 
-        private void GrdPropertyType_Tapped(object sender, EventArgs e)
+        private void GrdTime_Tapped(object sender, EventArgs e)
         {
             // The picker is hidden; this tap on the overlay grid is the only way it opens.
             if (txtTime.IsEnabled)
