@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -43,11 +44,11 @@ namespace DALSATRA.Services
                         // A 401 means the credentials were refused and becomes
                         // UnauthorizedAppException so callers can tell it apart from validation
                         // errors.
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             // Only the first message of the first model-state entry is thrown. An
@@ -93,11 +94,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(jsonContent);

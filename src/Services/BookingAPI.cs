@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -46,11 +47,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             foreach (var mod in apiModelState.ModelState)
@@ -79,7 +80,7 @@ namespace DALSATRA.Services
             {
                 lstAreas = JsonConvert.DeserializeObject<List<ServiceableArea>>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
             }
-            else if ((int)response.StatusCode == 401)
+            else if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 throw new UnauthorizedAppException();
             }
@@ -110,11 +111,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             // Unlike the other calls, only the "error" key is read here. Other
@@ -159,11 +160,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             foreach (var mod in apiModelState.ModelState)
@@ -206,11 +207,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             foreach (var mod in apiModelState.ModelState)
@@ -252,11 +253,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedLoginException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             foreach (var mod in apiModelState.ModelState)
@@ -302,11 +303,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedLoginException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(jsonContent);
@@ -349,11 +350,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedLoginException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(jsonContent);
@@ -396,11 +397,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedLoginException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(jsonContent);
@@ -443,11 +444,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedLoginException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var jsonContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(jsonContent);
@@ -493,11 +494,11 @@ namespace DALSATRA.Services
                     }
                     else
                     {
-                        if ((int)response.StatusCode == 401)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             throw new UnauthorizedAppException();
                         }
-                        else if ((int)response.StatusCode == 400)
+                        else if (response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             foreach (var mod in apiModelState.ModelState)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -80,11 +81,11 @@ namespace DALSATRA.Services
             {
                 return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             }
-            if ((int)response.StatusCode == 401)
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 throw new UnauthorizedLoginException();
             }
-            if ((int)response.StatusCode == 400)
+            if (response.StatusCode == HttpStatusCode.BadRequest)
             {
                 var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                 foreach (var mod in apiModelState.ModelState)

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -26,11 +27,11 @@ namespace DALSATRA.Services
             {
                 oRegistrant = JsonConvert.DeserializeObject<Registrant>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
             }
-            else if ((int)response.StatusCode == 401)
+            else if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 throw new UnauthorizedAppException();
             }
-            else if ((int)response.StatusCode == 400)
+            else if (response.StatusCode == HttpStatusCode.BadRequest)
             {
                 var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                 foreach (var mod in apiModelState.ModelState)

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -20,11 +21,11 @@ namespace DALSATRA.Services
             client.DefaultRequestHeaders.Add("Authorization", "Token <API_TOKEN>");
             StringContent content = new StringContent(JsonConvert.SerializeObject(oRegistrant), Encoding.UTF8, "application/json");
             System.Net.Http.HttpResponseMessage response = await client.PostAsync("api/registration", content).ConfigureAwait(false);
-            if ((int)response.StatusCode == 401)
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 throw new UnauthorizedAppException();
             }
-            else if ((int)response.StatusCode == 400)
+            else if (response.StatusCode == HttpStatusCode.BadRequest)
             {
                 var apiModelState = JsonConvert.DeserializeObject<APIModelState>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                 foreach (var mod in apiModelState.ModelState)
