@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DALSATRA.Tests
 {
-    /// <summary>Jobs 1 to 3: sign in and out, forgot password, sign up.</summary>
+    /// <summary>Sign in and out, forgot password, sign up.</summary>
     public class AccountTests
     {
         static readonly string[] SignIn = { "1 maria", "2 Clean@123", "3" };

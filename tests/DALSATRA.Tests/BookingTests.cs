@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DALSATRA.Tests
 {
-    /// <summary>Jobs 5 and 6: book a cleaning from the Dashboard form, my bookings.</summary>
+    /// <summary>Book a cleaning from the Dashboard form, my bookings.</summary>
     public class BookingTests
     {
         static readonly string[] SignIn = { "1 maria", "2 Clean@123", "3" };

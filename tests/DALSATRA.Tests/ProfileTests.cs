@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DALSATRA.Tests
 {
-    /// <summary>Jobs 7 to 9: notifications, profile, menu links.</summary>
+    /// <summary>Notifications, profile, menu links.</summary>
     public class ProfileTests
     {
         static readonly string[] SignIn = { "1 maria", "2 Clean@123", "3" };

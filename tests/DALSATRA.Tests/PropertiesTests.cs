@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DALSATRA.Tests
 {
-    /// <summary>Job 4: my properties.</summary>
+    /// <summary>My properties.</summary>
     public class PropertiesTests
     {
         static readonly string[] MyProperties = { "1 maria", "2 Clean@123", "3", "menu", "2 1" };
