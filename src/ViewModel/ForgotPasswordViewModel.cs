@@ -85,36 +85,15 @@ namespace DALSATRA.ViewModel
 
             IsBusy = true;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
+                if (await AuthorizationAPI.PostForgotPassword_Async(_email))
                 {
-                    if (await AuthorizationAPI.PostForgotPassword_Async(_email))
-                    {
-                        await Application.Current.MainPage.DisplayAlert("Forgot Password",
-                            "We sent a link to reset your password to your Email. Please check your inbox or spam folder.", "OK");
-                        await Navigation.PopAsync(true);
-                    }
+                    await Application.Current.MainPage.DisplayAlert("Forgot Password",
+                        "We sent a link to reset your password to your Email. Please check your inbox or spam folder.", "OK");
+                    await Navigation.PopAsync(true);
                 }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            });
 
             IsBusy = false;
         }

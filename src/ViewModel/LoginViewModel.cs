@@ -117,41 +117,20 @@ namespace DALSATRA.ViewModel
 
             IsBusy = true;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
+                var bearer = await AuthorizationAPI.PostBearerByLogin_Async(new Credentials
                 {
-                    var bearer = await AuthorizationAPI.PostBearerByLogin_Async(new Credentials
-                    {
-                        Username = _username,
-                        Password = _password
-                    });
+                    Username = _username,
+                    Password = _password
+                });
 
-                    if (bearer != string.Empty)
-                    {
-                        Configuration.Bearer = bearer;
-                        Device.BeginInvokeOnMainThread(() => Utilities.DeterminePresentSession());
-                    }
+                if (bearer != string.Empty)
+                {
+                    Configuration.Bearer = bearer;
+                    Device.BeginInvokeOnMainThread(() => Utilities.DeterminePresentSession());
                 }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            });
 
             IsBusy = false;
         }

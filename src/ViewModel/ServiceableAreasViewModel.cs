@@ -108,31 +108,10 @@ namespace DALSATRA.ViewModel
         async Task LoadServiceableAreas()
         {
             IsBusy = true;
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    ListServiceableAreas = await BookingAPI.GetServiceableAreas();
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+                ListServiceableAreas = await BookingAPI.GetServiceableAreas();
+            });
             IsBusy = false;
         }
 
@@ -153,31 +132,10 @@ namespace DALSATRA.ViewModel
             }
 
             IsBusy = true;
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
-                {
-                    ListBuildings = await BookingAPI.GetServiceableAreasByAreaID(_selectedServiceableArea.AreaID);
-                }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+                ListBuildings = await BookingAPI.GetServiceableAreasByAreaID(_selectedServiceableArea.AreaID);
+            });
             IsBusy = false;
         }
 

@@ -261,38 +261,17 @@ namespace DALSATRA.ViewModel
             Registrant.RegistrationReference = _registrationReference;
             Registrant.Password = _password;
 
-            try
+            await Utilities.CallServer(async () =>
             {
-                if (Utilities.IsConnected())
+                if (await RegistrationAPI.PostRegistration_Async(Registrant))
                 {
-                    if (await RegistrationAPI.PostRegistration_Async(Registrant))
+                    Device.BeginInvokeOnMainThread(async () =>
                     {
-                        Device.BeginInvokeOnMainThread(async () =>
-                        {
-                            await Navigation.PushModalAsync(new RegistrationSuccessPage(), true);
-                            await Navigation.PopToRootAsync(false);
-                        });
-                    }
+                        await Navigation.PushModalAsync(new RegistrationSuccessPage(), true);
+                        await Navigation.PopToRootAsync(false);
+                    });
                 }
-                else
-                {
-                    await Utilities.Notify("Notice", "No Internet Connection!", false);
-                }
-            }
-            catch (TaskCanceledException)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", "Could not connect to DALSATRA server. Please try again later.", "OK");
-                });
-            }
-            catch (Exception ex)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Application.Current.MainPage.DisplayAlert("Info", ex.Message ?? "", "OK");
-                });
-            }
+            });
 
             IsBusy = false;
         }
